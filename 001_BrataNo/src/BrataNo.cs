@@ -226,7 +226,7 @@ namespace BrataNo
 				Logger.WriteToEventLogWithoutInitialization("Service is started. Loading config information.", false);
 				SetStatus("Starting the service", "Loading config information.");
 
-				string path = AppDomain.CurrentDomain.BaseDirectory + "obrodex-license.lic";
+				string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "obrodex-license.lic");
 				XmlDocument doc = new XmlDocument();
 				doc.Load(path);
 				XmlNode root = doc.DocumentElement;
@@ -234,7 +234,7 @@ namespace BrataNo
 				_LicenseKey = root.SelectSingleNode("OBRODEXLicenseKey").InnerText;
 
 				// Open configfile
-				path = AppDomain.CurrentDomain.BaseDirectory + "obrodex.config";
+				path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "obrodex.config");
 				doc = new XmlDocument();
 				doc.Load(path);
 				root = doc.DocumentElement;
@@ -582,11 +582,11 @@ namespace BrataNo
 
 			serviceStatus = null;
 			// Removes the status file so that a stopped service shows no stale status.
-			if (File.Exists(AppDomain.CurrentDomain.BaseDirectory + ServiceStatus.fileName))
+			if (File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ServiceStatus.fileName)))
 			{
 				try
 				{
-					File.Delete(AppDomain.CurrentDomain.BaseDirectory + ServiceStatus.fileName);
+					File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ServiceStatus.fileName));
 				}
 				catch { }
 			}

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Xml;
 using System.Globalization;
 
@@ -167,12 +168,12 @@ namespace BrataNo
         }
 
         /// <summary>
-        /// path must end with a separator, since the file name is appended directly. A missing or
+        /// path is the folder of the file, with or without a trailing separator. A missing or
         /// unreadable file is replaced by defaults and saved straight away.
         /// </summary>
         public ServiceStatus(string path)
         {
-            filePath = path + fileName;
+            filePath = Path.Combine(path, fileName);
             try
             {
                 file = new XmlDocument();

@@ -348,6 +348,10 @@ namespace TelraLia
                 // Obrodex.ProductVariantGroupRelation.
                 AppendTableNode(update, Config.AccessDbTableNames.Table.OBRODEXProductVariantGroupRelation.ToString());
 
+                // Obrodex.ProductMedia and Obrodex.ProductFee, which DatabaseSettings reads too.
+                AppendTableNode(update, Config.AccessDbTableNames.Table.OBRODEXProductMedia.ToString());
+                AppendTableNode(update, Config.AccessDbTableNames.Table.OBRODEXProductFee.ToString());
+
                 // Appended only after every table node is built, so the table order in the file
                 // follows the order of the calls above.
                 database.AppendChild(update);

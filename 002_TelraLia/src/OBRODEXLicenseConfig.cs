@@ -19,8 +19,8 @@ namespace TelraLia
         public OBRODEXLicenseConfig(Int32 installedItems)
         {
             // installedItems selects the folder, e.g. 2 gives
-            // BaseDirectory\Services\2\obrodex-license.lic.
-            licensefilePath = AppDomain.CurrentDomain.BaseDirectory + "Services\\" + installedItems + "\\obrodex-license.lic";
+            // BaseDirectory\services\2\obrodex-license.lic.
+            licensefilePath = AppDomain.CurrentDomain.BaseDirectory + "services\\" + installedItems + "\\obrodex-license.lic";
             try
             {
                 licenseFile = new XmlDocument();

@@ -19,8 +19,8 @@ namespace TelraLia
 
         public OBRODEXServiceConfig(Int32 itemsInstalled)
         {
-            // The folder name here is lowercase "services", unlike the licence path; this only
-            // matters on case-sensitive file systems.
+            // The folder name is lowercase "services", as in the licence and config paths, so
+            // all three name one folder on case-sensitive file systems too.
             servicefilePath = AppDomain.CurrentDomain.BaseDirectory + "services\\" + itemsInstalled + "\\obrodex-ws.exe.config";
             try
             {
