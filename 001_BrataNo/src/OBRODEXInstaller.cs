@@ -47,9 +47,9 @@ namespace BrataNo
         protected override void OnBeforeInstall(IDictionary savedState)
         {
 
-            var sc = new ServiceController { ServiceName = obrodexInstaller.ServiceName };
             try
             {
+                var sc = new ServiceController { ServiceName = obrodexInstaller.ServiceName };
                 sc.Refresh();
                 Installers.Remove(processInstaller);
                 Installers.Remove(obrodexInstaller);
@@ -176,12 +176,11 @@ namespace BrataNo
 
             {
 
-                var sc = new ServiceController { ServiceName = obrodexInstaller.ServiceName };
-
                 try
                 {
                     // A service that is not running or does not exist is skipped, and any failure
                     // to stop is ignored so the uninstall can continue.
+                    var sc = new ServiceController { ServiceName = obrodexInstaller.ServiceName };
                     if (sc.CanStop)
                     {
                         sc.Stop();
