@@ -22,6 +22,10 @@ namespace Obrodex.Tests
                 Assert.Equal(60000, service.TimerInterval);
                 Assert.Contains("<currentaction>Service is idle</currentaction>", File.ReadAllText(status));
             }
+            string events = string.Join("\n", Directory.GetFiles(Path.Combine(ServiceHarness.EventLogFolder, "OBRODEXLog")).Select(File.ReadAllText));
+            Assert.Contains("Service is started. Loading config information.", events);
+            Assert.Contains("Config information is loaded.", events);
+            Assert.Contains("Unable to validate license key.", events);
             Assert.False(File.Exists(status));
             Assert.EndsWith("OBRODEX01: Service is stopped.", ServiceHarness.Log.Trim());
         }
@@ -80,6 +84,82 @@ namespace Obrodex.Tests
                 service.Exchange();
                 Assert.Single(ServiceHarness.Rows("SELECT * FROM OBRODEXOrderHead").Rows.Cast<object>());
             }
+        }
+    
+        [Fact]
+        public void OnlyAcceptedRowsLeaveTheQueueUnlessAutoDeleteIsOn()
+        {
+            foreach (bool autoDelete in new[] { false, true })
+            {
+                ServiceHarness.WriteConfig(doc => ServiceHarness.Set(doc, "//update/@autoDeleteNotUpdatedRows", autoDelete.ToString().ToLower()));
+                ServiceHarness.ResetData();
+                ServiceHarness.Sql("INSERT INTO OBRODEXStock (ProductNumber, StockCount) VALUES ('P-1', 7), ('', 3)");
+                ServiceHarness.Sql("INSERT INTO OBRODEXProductMedia (JobAction, Url, ProductNumber, LanguageId) VALUES ('INSERT', 'http://img/1.png', 'P-1', 1), ('INSERT', '', 'P-1', 1)");
+                ServiceHarness.Sql("INSERT INTO OBRODEXProduct (JobAction, ProductNumber, LanguageID) VALUES ('DELETE', 'P-5', 1)");
+                using (var service = new ServiceHarness())
+                {
+                    service.Start();
+                    service.Exchange();
+                }
+                // The shop answers MISSING KEY for the rows without their key.
+                Assert.Equal(autoDelete ? 0 : 1, ServiceHarness.Rows("SELECT * FROM OBRODEXStock").Rows.Count);
+                Assert.Equal(0, ServiceHarness.Rows("SELECT * FROM OBRODEXProduct").Rows.Count);
+                // A media row the shop did not accept stays, whatever autoDeleteNotUpdatedRows says.
+                Assert.Equal("", ServiceHarness.Rows("SELECT Url FROM OBRODEXProductMedia").Rows.Cast<System.Data.DataRow>().Single()[0]);
+            }
+        }
+
+        [Fact]
+        public void ConfigDecidesWhatIsReadAndSent()
+        {
+            ServiceHarness.WriteConfig(doc =>
+            {
+                ServiceHarness.Set(doc, "//tablePrefix", "x_");
+                ServiceHarness.Set(doc, "//maxItemsPerJob", "2");
+                ServiceHarness.Set(doc, "//table[@name='OBRODEXProduct']/field[@name='ProductName']/@checked", "false");
+                ServiceHarness.Set(doc, "//table[@name='OBRODEXPrice']/@checked", "false");
+            });
+            ServiceHarness.ResetData();
+            ServiceHarness.Sql("DROP TABLE IF EXISTS x_OBRODEXProduct, x_OBRODEXPrice");
+            ServiceHarness.Sql("CREATE TABLE x_OBRODEXProduct LIKE OBRODEXProduct");
+            ServiceHarness.Sql("CREATE TABLE x_OBRODEXPrice LIKE OBRODEXPrice");
+            ServiceHarness.Sql("INSERT INTO x_OBRODEXProduct (JobAction, ProductNumber, LanguageID, ProductName) VALUES ('INSERT', 'P-1', 1, 'a'), ('INSERT', 'P-2', 1, 'b'), ('INSERT', 'P-3', 1, 'c')");
+            ServiceHarness.Sql("INSERT INTO OBRODEXProduct (JobAction, ProductNumber, LanguageID) VALUES ('INSERT', 'P-9', 1)");
+            ServiceHarness.Sql("INSERT INTO x_OBRODEXPrice (JobAction, ProductNumber, CurrencyID, B2BGroupNumber, Amount) VALUES ('INSERT', 'P-1', 'EUR', '', 1)");
+            using (var service = new ServiceHarness())
+            {
+                service.Start();
+                service.Exchange();
+            }
+            var products = ServiceHarness.Shop().Tables["OBRODEXProduct"];
+            Assert.Equal(2, products.Rows.Count);
+            Assert.False(products.Columns.Contains("ProductName"));
+            Assert.Equal(1, ServiceHarness.Rows("SELECT * FROM x_OBRODEXProduct").Rows.Count);
+            Assert.Equal(1, ServiceHarness.Rows("SELECT * FROM OBRODEXProduct").Rows.Count);
+            Assert.Equal(1, ServiceHarness.Rows("SELECT * FROM x_OBRODEXPrice").Rows.Count);
+            Assert.Null(ServiceHarness.Shop().Tables["OBRODEXPrice"]);
+        }
+
+        [Fact]
+        public void AnOrderWhoseLineFailsIsNotReportedReceived()
+        {
+            ServiceHarness.WriteConfig();
+            ServiceHarness.ResetData();
+            ServiceHarness.Sql("RENAME TABLE OBRODEXOrderLine TO OBRODEXOrderLineAway");
+            try
+            {
+                using (var service = new ServiceHarness())
+                {
+                    service.Start();
+                    service.Exchange();
+                }
+            }
+            finally
+            {
+                ServiceHarness.Sql("RENAME TABLE OBRODEXOrderLineAway TO OBRODEXOrderLine");
+            }
+            Assert.Single(ServiceHarness.Rows("SELECT * FROM OBRODEXOrderHead").Rows.Cast<object>());
+            Assert.False((bool)ServiceHarness.Shop().Tables["OBRODEXOrder"].Rows[0]["Received"]);
         }
     }
 }
