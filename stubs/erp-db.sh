@@ -17,7 +17,7 @@ fi
 if ! mariadb-admin --no-defaults -uroot -h127.0.0.1 -P"$port" ping >/dev/null 2>&1; then
   mariadbd --no-defaults --user=root --datadir="$dir/data" --bind-address=127.0.0.1 --port="$port" \
     --socket="$dir/mariadb.sock" --pid-file="$dir/mariadb.pid" --log-error="$dir/mariadb.err" \
-    --sql-mode=MSSQL --character-set-server=utf8mb4 &
+    --sql-mode=MSSQL --character-set-server=utf8mb4 2>>"$dir/mariadb.err" &
   for _ in $(seq 60); do
     mariadb-admin --no-defaults -uroot -h127.0.0.1 -P"$port" ping >/dev/null 2>&1 && break
     sleep 1
@@ -26,7 +26,7 @@ fi
 mariadb --no-defaults -uroot -h127.0.0.1 -P"$port" -e "CREATE DATABASE IF NOT EXISTS obrodex"
 mariadb --no-defaults -uroot -h127.0.0.1 -P"$port" obrodex <"$here/../001_BrataNo/obrodex-erp.sql"
 if ! (exec 3<>"/dev/tcp/127.0.0.1/$proxy_port") 2>/dev/null; then
-  python3 "$here/top_proxy.py" "$proxy_port" "$port" &
+  python3 "$here/top_proxy.py" "$proxy_port" "$port" >"$dir/proxy.log" 2>&1 &
   sleep 1
 fi
 echo "ERP database on 127.0.0.1:$port, through the TOP proxy on 127.0.0.1:$proxy_port"

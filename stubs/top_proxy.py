@@ -14,7 +14,10 @@ def packets(sock):
     """Yields (sequence, payload) for each MySQL packet read from sock."""
     buf = b""
     while True:
-        data = sock.recv(65536)
+        try:
+            data = sock.recv(65536)
+        except OSError:  # the other side closed this socket
+            return
         if not data:
             return
         buf += data
