@@ -11,6 +11,10 @@ namespace Obrodex.Tests
         {
             ServiceHarness.WriteConfig();
             string status = Path.Combine(ServiceHarness.Folder, "obrodex.status");
+            if (Directory.Exists(ServiceHarness.EventLogFolder))
+            {
+                Directory.Delete(ServiceHarness.EventLogFolder, true);
+            }
             using (var service = new ServiceHarness())
             {
                 service.Call("OnStart", new object[] { new string[0] });

@@ -5,7 +5,7 @@ using System.Xml;
 namespace TelraLia
 {
     /// <summary>
-    /// Licence key file for the installed service in the numbered folder under Services. A missing
+    /// Licence key file for the installed service in the numbered folder under services. A missing
     /// or malformed file is replaced in memory by an empty skeleton, which is written only on Save.
     /// </summary>
     public class OBRODEXLicenseConfig
