@@ -132,17 +132,13 @@ namespace Obrodex.Tests
             return shop;
         }
 
-        public static int Sql(string sql, params object[] values)
+        public static void Sql(string sql)
         {
             using (var connection = new OdbcConnection("DSN=OBRODEX01"))
             using (var command = new OdbcCommand(sql, connection))
             {
-                foreach (object value in values)
-                {
-                    command.Parameters.AddWithValue("p", value);
-                }
                 connection.Open();
-                return command.ExecuteNonQuery();
+                command.ExecuteNonQuery();
             }
         }
 
