@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using TelraLia;
@@ -36,7 +37,6 @@ namespace Obrodex.Tests
         public void ConfigIsCreatedUpgradedAndSaved()
         {
             string file = Instance(1) + "obrodex.config";
-            Assert.Null(new OBRODEXConfig(1).Database);
             var config = new OBRODEXConfig(1);
             Assert.Equal("obrodexAccess", config.Database.ConnString);
             Assert.True(config.Database.ProductFee.Update);
@@ -66,6 +66,15 @@ namespace Obrodex.Tests
             Assert.False(config.Database.Product.UpdateWeight);
             Assert.True(config.Database.Product.UpdateProductName);
             Assert.Equal("obrodex.log", config.Log.FilePath);
+
+            // A save that fails once keeps the edits for the next one.
+            File.Delete(file);
+            Directory.CreateDirectory(file);
+            config.Database.TablePrefix = "y_";
+            config.SaveConfig();
+            Directory.Delete(file);
+            config.SaveConfig();
+            Assert.Equal("y_", new OBRODEXConfig(1).Database.TablePrefix);
         }
 
         [Fact]
@@ -86,6 +95,17 @@ namespace Obrodex.Tests
                     }
                 }));
                 Assert.Equal(expected, settings.MaxItemsPerJob);
+            }
+            // Saved with a point, read back the same on a culture with a comma decimal.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(12.5M, new DatabaseSettings(DatabaseNode(doc => ServiceHarness.Set(doc, "//maxItemsPerJob", "12.5"))).MaxItemsPerJob);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
 
             var database = DatabaseNode(doc =>
@@ -176,6 +196,7 @@ namespace Obrodex.Tests
         {
             Assert.Equal("OBRODEXPrice", new AccessDbTableNames(null).Find(AccessDbTableNames.Table.OBRODEXPrice));
             Assert.Equal("x_OBRODEXProductFee", new AccessDbTableNames("x_").Find(AccessDbTableNames.Table.OBRODEXProductFee));
+            Assert.Equal("x_OBRODEXOrderHead", new AccessDbTableNames("x_").Find(AccessDbTableNames.Table.OBRODEXOrderHead));
             Assert.Equal("99", new AccessDbTableNames("").Find((AccessDbTableNames.Table)99));
             Assert.Throws<NotSupportedException>(() => new AccessDbTableNames("x_").Find((AccessDbTableNames.Table)99));
         }

@@ -35,8 +35,8 @@ namespace TelraLia
                 // Runs before the settings objects are built, so they wrap nodes that already
                 // include the added settings.
                 EnsureNewNodes(rootNode);
-                // Database and Log are set only on this successful path, so after a fallback to
-                // defaults both stay null.
+                // After a fallback to defaults, the catch below builds both from the default
+                // document instead.
                 Database = new Config.DatabaseSettings(rootNode.SelectSingleNode("database"));
                 Log = new Config.LogSettings(rootNode.SelectSingleNode("log"));
             }
@@ -47,6 +47,8 @@ namespace TelraLia
                 // Writes the defaults out, so the next start finds a readable file instead of
                 // falling back again.
                 SaveConfig();
+                Database = new Config.DatabaseSettings(configFile.DocumentElement.SelectSingleNode("database"));
+                Log = new Config.LogSettings(configFile.DocumentElement.SelectSingleNode("log"));
             }
             finally
             {
@@ -122,9 +124,9 @@ namespace TelraLia
         }
 
         /// <summary>
-        /// Saves the current document. If the save fails, the in-memory document is replaced by
-        /// defaults and one more save is tried. A second failure is ignored, so a failed save never
-        /// throws.
+        /// Saves the current document. If the save fails, one more save is tried; only a document
+        /// left without a root is replaced by defaults first. A second failure is ignored, so a
+        /// failed save never throws.
         /// </summary>
         public void SaveConfig()
         {
@@ -134,9 +136,11 @@ namespace TelraLia
             }
             catch
             {
-                // This throws away any unsaved edits in memory, and Database and Log keep pointing
-                // at nodes of the old document.
-                LoadDefaults();
+                // The edits in memory, which Database and Log point at, are kept for the retry.
+                if (configFile.DocumentElement == null)
+                {
+                    LoadDefaults();
+                }
                 try
                 {
                     configFile.Save(configfilePath);

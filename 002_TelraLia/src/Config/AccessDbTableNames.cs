@@ -58,6 +58,7 @@ namespace TelraLia.Config
             ProductVariantGroupRelation = Prefix + Table.OBRODEXProductVariantGroupRelation;
             Stock = Prefix + Table.OBRODEXStock;
             VariantRelation = Prefix + Table.OBRODEXVariantRelation;
+            OrderHead = Prefix + Table.OBRODEXOrderHead;
             ProductMedia = Prefix + Table.OBRODEXProductMedia;
             ProductFee = Prefix + Table.OBRODEXProductFee;
         }
@@ -85,6 +86,7 @@ namespace TelraLia.Config
         public string ProductVariantGroupRelation { get; private set; }
         public string Stock { get; private set; }
         public string VariantRelation { get; private set; }
+        public string OrderHead { get; private set; }
 
         /// <summary>
         /// With an empty prefix, the enum name alone is returned. Otherwise the prefixed value
@@ -114,6 +116,7 @@ namespace TelraLia.Config
                     Table.OBRODEXProductVariantGroupRelation => ProductVariantGroupRelation,
                     Table.OBRODEXStock => Stock,
                     Table.OBRODEXVariantRelation => VariantRelation,
+                    Table.OBRODEXOrderHead => OrderHead,
                     Table.OBRODEXProductMedia => ProductMedia,
                     Table.OBRODEXProductFee => ProductFee,
                     _ => throw new System.NotSupportedException(string.Format("Table {0} is not supported.", pTable))

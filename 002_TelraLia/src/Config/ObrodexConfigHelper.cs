@@ -77,8 +77,9 @@ namespace TelraLia.Config
             var result = pDefaultValue;
             if (node != null)
             {
-                // Parsing uses the current culture, and a failed parse yields 0, not the default.
-                Decimal.TryParse(node.InnerText, out result);
+                // Parsed with the invariant culture that SetDecimalValue writes with; a failed
+                // parse yields 0, not the default.
+                Decimal.TryParse(node.InnerText, NumberStyles.Number, CultureInfo.InvariantCulture, out result);
             }
             return result;
         }
