@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -23,13 +24,24 @@ namespace Obrodex.Tests
                 service.SetField("dateTimeFormat", "dd-mm-yyyy hh:mi:ss");
                 var date = new DateTime(2024, 3, 5, 9, 7, 3);
                 Assert.Equal("05-03-2024 09:07:03", service.Call("ValDate", date));
-                Assert.Equal("'" + date + "'", service.Call("ValDate", "2024-03-05T09:07:03"));
+                Assert.Equal("'05-03-2024 09:07:03'", service.Call("ValDate", "2024-03-05T09:07:03"));
                 Assert.Equal("NULL", service.Call("ValDate", "not a date"));
 
                 Assert.Equal("12", service.Call("ValInt", "12"));
                 Assert.Equal("0", service.Call("ValInt", "12a"));
                 Assert.Equal("7", service.Call("ValNumber", 7));
                 Assert.Throws<FormatException>(() => service.Call("ValNumber", "7a"));
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    // Here in the test's own domain, whose culture this sets; the service's keeps its own.
+                    Assert.Equal("1.5", new ServiceHost().Call("ValNumber", new object[] { 1.5m }));
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
                 Assert.Equal(1, service.Call("ValBit", "True"));
                 Assert.Equal(0, service.Call("ValBit", "yes"));
                 Assert.Equal("O''Neill", service.Call("ValString", "O'Neill"));

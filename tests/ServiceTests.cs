@@ -145,7 +145,7 @@ namespace Obrodex.Tests
         }
 
         [Fact]
-        public void AnOrderWhoseLineFailsIsNotReportedReceived()
+        public void AnOrderWhoseLineFailsIsTakenBackAndWrittenWholeNextRun()
         {
             ServiceHarness.WriteConfig();
             ServiceHarness.ResetData();
@@ -162,8 +162,17 @@ namespace Obrodex.Tests
             {
                 ServiceHarness.Sql("RENAME TABLE OBRODEXOrderLineAway TO OBRODEXOrderLine");
             }
-            Assert.Single(ServiceHarness.Rows("SELECT * FROM OBRODEXOrderHead").Rows.Cast<object>());
+            Assert.Empty(ServiceHarness.Rows("SELECT * FROM OBRODEXOrderHead").Rows.Cast<object>());
             Assert.False((bool)ServiceHarness.Shop().Tables["OBRODEXOrder"].Rows[0]["Received"]);
+
+            using (var service = new ServiceHarness())
+            {
+                service.Start();
+                service.Exchange();
+            }
+            Assert.Single(ServiceHarness.Rows("SELECT * FROM OBRODEXOrderHead").Rows.Cast<object>());
+            Assert.Equal(2, ServiceHarness.Rows("SELECT * FROM OBRODEXOrderLine").Rows.Count);
+            Assert.True((bool)ServiceHarness.Shop().Tables["OBRODEXOrder"].Rows[0]["Received"]);
         }
     }
 }

@@ -795,8 +795,8 @@ namespace BrataNo
 
 						if (updateOrder)
 						{
-							// The SQL Server path writes each order in its own transaction. The
-							// ODBC path inserts head and lines without a transaction.
+							// Both paths write each order in its own transaction: the SQL Server
+							// path through SqlClient, the ODBC path on the ERP connection.
 							if (mssqlEnabled)
 							{
 								GetOrdersTA();
@@ -2938,6 +2938,10 @@ namespace BrataNo
 																			, orderhead_sql_statement
 												);
 									bool orderFailed = true;
+									// Head and lines are written in one transaction, so a failed
+									// order leaves nothing behind and is written whole next run.
+									OdbcTransaction ta = m_dbConn.BeginTransaction();
+									cmdOrderHead.Transaction = ta;
 									try
 									{
 										cmdOrderHead.ExecuteNonQuery();
@@ -2950,8 +2954,8 @@ namespace BrataNo
 										Logger.WriteToEventLog(message, true);
 									}
 									// Order lines are inserted only if the head insert succeeded.
-									// A failed line marks the order as failed, but the head and
-									// any lines already written stay in the table.
+									// A failed line marks the order as failed, and the rollback
+									// below takes the head and the lines written back out.
 									if (!orderFailed)
 									{
 										//Insert order line
@@ -2960,6 +2964,7 @@ namespace BrataNo
 										SetStatus("Processing orders", "Writing order lines to the database", childrows.Length);
 										using (OdbcCommand cmdOrderLine = m_dbConn.CreateCommand())
 										{
+											cmdOrderLine.Transaction = ta;
 											foreach (DataRow childRow in childrows)
 											{
 												cmdOrderLine.CommandText = string.Format(
@@ -2996,11 +3001,16 @@ namespace BrataNo
 									// received.
 									if (!orderFailed)
 									{
+										ta.Commit();
 										DataRow newRow = dsRecivedOrders.Tables["Orders"].NewRow();
 										newRow["OrderID"] = dr["OrderID"];
 										dsRecivedOrders.Tables["Orders"].Rows.Add(newRow);
 										++succeeded;
 										--failed;
+									}
+									else
+									{
+										ta.Rollback();
 									}
 								}
 								SetStatus("Processing orders", "Updating the recieved orders", dsRecivedOrders);
@@ -3764,11 +3774,11 @@ namespace BrataNo
 		/// <returns>The value as text when it is a number</returns>
 		private string ValNumber(object value)
 		{
-			// Formatting and parsing both use the current culture, so on a culture with a comma
-			// decimal "1,5" passes unchanged into the SQL text.
-			string text = Convert.ToString(value, CultureInfo.CurrentCulture);
+			// Formatting and parsing both use the invariant culture, so a fraction reaches the SQL
+			// text with a point, for example 1.5, on a culture with a comma decimal too.
+			string text = Convert.ToString(value, CultureInfo.InvariantCulture);
 			double number;
-			if (!double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out number))
+			if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
 			{
 				throw new FormatException("Invalid numeric value: " + text);
 			}
@@ -3799,9 +3809,9 @@ namespace BrataNo
 			DateTime tmpValue;
 			if ((value != null) && (DateTime.TryParse(value.ToString(), out tmpValue)))
 			{
-				// The date is formatted with the current culture. Empty or unparsable values
-				// become an unquoted NULL.
-				return string.Format("'{0}'", tmpValue);
+				// The date is formatted with the configured dateTimeFormat. Empty or unparsable
+				// values become an unquoted NULL.
+				return string.Format("'{0}'", ValDate(tmpValue));
 			}
 			return "NULL";
 		}

@@ -40,7 +40,7 @@ namespace BrataNo
         }
 
         /// <summary>
-        /// If a controller for the service name refreshes without throwing, both installers are
+        /// If the service control manager already knows the service name, both installers are
         /// dropped so that installing again only refreshes the configuration and the data source
         /// rather than registering the service twice.
         /// </summary>
@@ -51,6 +51,9 @@ namespace BrataNo
             {
                 var sc = new ServiceController { ServiceName = obrodexInstaller.ServiceName };
                 sc.Refresh();
+                // Status asks the service control manager, which throws for a service that is not
+                // registered yet, so a first install keeps both installers.
+                _ = sc.Status;
                 Installers.Remove(processInstaller);
                 Installers.Remove(obrodexInstaller);
             }

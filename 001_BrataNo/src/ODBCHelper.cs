@@ -58,7 +58,7 @@ namespace BrataNo
                 var scmHandle = OpenSCManager(null, null, scManagerAllAccess);
 
                 // A zero handle means OpenSCManager failed.
-                if (scmHandle.ToInt32() != 0)
+                if (scmHandle != IntPtr.Zero)
                 {
                     IntPtr svcHandle = CreateService(scmHandle, serviceName, svcDispName,
                                                      serviceAllAccess, serviceWin32OwnProcess,
@@ -67,7 +67,7 @@ namespace BrataNo
 
                     // A zero handle means CreateService failed, for example because the service
                     // name is already taken.
-                    if (svcHandle.ToInt32() == 0)
+                    if (svcHandle == IntPtr.Zero)
                     {
                         CloseServiceHandle(scmHandle);
                         CloseServiceHandle(svcHandle);
@@ -99,14 +99,14 @@ namespace BrataNo
             const int genericAccessRightRequired = 0x40000000;
             var scmHandle = OpenSCManager(null, null, genericAccessRightRequired);
 
-            if (scmHandle.ToInt32() != 0)
+            if (scmHandle != IntPtr.Zero)
             {
                 // Standard DELETE access, which DeleteService requires.
                 const int standardDeleteAccessRightR = 0x10000;
 
                 var svcHandle = OpenService(scmHandle, serviceName, standardDeleteAccessRightR);
 
-                if (svcHandle.ToInt32() != 0)
+                if (svcHandle != IntPtr.Zero)
                 {
                     // A non-zero result means the service was marked for deletion.
                     int i = DeleteService(svcHandle);
@@ -117,8 +117,10 @@ namespace BrataNo
                         return true;
                     }
                     CloseServiceHandle(scmHandle);
+                    CloseServiceHandle(svcHandle);
                     return false;
                 }
+                CloseServiceHandle(scmHandle);
                 return false;
 
 
