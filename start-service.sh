@@ -9,8 +9,8 @@ dir=$PWD/dist/services/$n
 dotnet build -v q -nologo OBRODEX.slnx >/dev/null
 bash stubs/start.sh
 mkdir -p "$dir" dist/eventlog
-cp 001_BrataNo/bin/Debug/net48/obrodex-ws.exe "$dir/"
-cp -n 001_BrataNo/bin/Debug/net48/{obrodex-ws.exe.config,obrodex.config,obrodex-license.lic} "$dir/"
+cp BrataNo/bin/Debug/net48/obrodex-ws.exe "$dir/"
+cp -n BrataNo/bin/Debug/net48/{obrodex-ws.exe.config,obrodex.config,obrodex-license.lic} "$dir/"
 export MONO_IOMAP=all ODBCINI=$PWD/stubs/odbc.ini MONO_EVENTLOG_TYPE=local:$PWD/dist/eventlog
 mono-service -d:"$dir" -l:"$PWD/dist/obrodex-$n.lock" "$dir/obrodex-ws.exe"
 echo "Service $n started in $dir; its log: $dir/obrodex.log, event log: dist/eventlog/"

@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Stands in for the ERP database (an Access or SQL Server database behind an ODBC data source on
 # Windows): initialises once and starts MariaDB on 127.0.0.1 with its own data folder in
-# sql_mode MSSQL, creates the database "obrodex" from 001_BrataNo/obrodex-erp.sql and starts
+# sql_mode MSSQL, creates the database "obrodex" from BrataNo/obrodex-erp.sql and starts
 # top_proxy.py in front of it, which the data source in stubs/odbc.ini points at.
 # Settings: ERP_DB_DIR (data folder), ERP_DB_PORT (MariaDB), ERP_PROXY_PORT (the proxy).
 set -e
@@ -24,7 +24,7 @@ if ! mariadb-admin --no-defaults -uroot -h127.0.0.1 -P"$port" ping >/dev/null 2>
   done
 fi
 mariadb --no-defaults -uroot -h127.0.0.1 -P"$port" -e "CREATE DATABASE IF NOT EXISTS obrodex"
-mariadb --no-defaults -uroot -h127.0.0.1 -P"$port" obrodex <"$here/../001_BrataNo/obrodex-erp.sql"
+mariadb --no-defaults -uroot -h127.0.0.1 -P"$port" obrodex <"$here/../BrataNo/obrodex-erp.sql"
 if ! (exec 3<>"/dev/tcp/127.0.0.1/$proxy_port") 2>/dev/null; then
   python3 "$here/top_proxy.py" "$proxy_port" "$port" >"$dir/proxy.log" 2>&1 &
   sleep 1
