@@ -242,11 +242,11 @@ namespace BrataNo
 				// Read the database settings to allow access to the erp system
 				XmlNode databaseNode = root.SelectSingleNode("database");
 				tablePrefix = GetStringValue(databaseNode, "tablePrefix", string.Empty);
-				int k = GetIntegerValue(databaseNode, "maxItemsPerJob", 250);
+				int maxItems = GetIntegerValue(databaseNode, "maxItemsPerJob", 250);
 				// Clamps the configured batch size to the range 0..5000. A missing node gives 250,
 				// and a value that does not parse gives 0, because int.TryParse overwrites the
 				// default on failure. For example 8000 becomes 5000 and -3 becomes 0.
-				maxItemsPerJob = k < 0 ? 0 : k > 5000 ? 5000 : k;
+				maxItemsPerJob = maxItems < 0 ? 0 : maxItems > 5000 ? 5000 : maxItems;
 				decimalDelimiter = GetStringValue(databaseNode, "decimalDelimiter", ".");
 				connString = GetStringValue(databaseNode, "connString", "obrodexAccess");
 				dateTimeFormat = GetStringValue(databaseNode, "dateTimeFormat", "dd-mm-yyyy hh:mi:ss");
@@ -2928,13 +2928,13 @@ namespace BrataNo
 										ValString(dr["GiftCertificateCardNumber"].ToString()),
 										ValString(dr["CUSState"].ToString()),
 										sqlServerUnicodePrefix);
-									const string orderheadnsqlsql = @"INSERT INTO {0}{1}OBRODEXOrderHead{2} ({3}) VALUES ({4})";
-									const string orderheadnsql = "OrderID, ReferenceNumber, OrderDate, PayMethod, PayMethodFee, ShippingMethod,\r\n\t\t\t\t\t\t\t\tShippingFee, TotalWeight, TotalPrice, CurrencyID, CustomerComments,\r\n\t\t\t\t\t\t\t\tTransactionNumber, IpAddress, SalesDiscount, LanguageID, VAT,\r\n\t\t\t\t\t\t\t\tPayMethodFeeADDVAT, ShippingFeeADDVAT, CUSName, CUSCompany, CUSAddress,\r\n\t\t\t\t\t\t\t\tCUSZipCode, CUSCity, CUSCountryID, CUSPhone, CUSFax, CUSEmail, CUSVATRegnum,\r\n\t\t\t\t\t\t\t\tCUSReservedField1, CUSReservedField2, CUSReservedField3, CUSReservedField4,\r\n\t\t\t\t\t\t\t\tCUSReservedField5, CUSB2BGroupNumber, CUSB2BPassword, CUSB2BUserName, CUSEAN,\r\n\t\t\t\t\t\t\t\tDTOCompany, DTOName, DTOAddress, DTOZipCode, DTOCity, DTOCountryID, DTOPhone,\r\n\t\t\t\t\t\t\t\tDTOFax, DTOEmail, BonusPercent, BonusFactor, BonusDiscount, BonusAddedToCustomer, CUSAddress2, DTOAddress2,\r\n\t\t\t\t\t\t\t\tCUSNumber, OrderStateID, InvoiceNumber, InvoiceDate, InvoiceState, InvoicePaid, InvoiceDueDate, CreditNoteNumber,\r\n                                GiftCertificateRedeemAmount, GiftCertificateCardNumber, CUSState";
-									cmdOrderHead.CommandText = string.Format(orderheadnsqlsql
+									const string orderHeadInsert = @"INSERT INTO {0}{1}OBRODEXOrderHead{2} ({3}) VALUES ({4})";
+									const string orderHeadColumns = "OrderID, ReferenceNumber, OrderDate, PayMethod, PayMethodFee, ShippingMethod,\r\n\t\t\t\t\t\t\t\tShippingFee, TotalWeight, TotalPrice, CurrencyID, CustomerComments,\r\n\t\t\t\t\t\t\t\tTransactionNumber, IpAddress, SalesDiscount, LanguageID, VAT,\r\n\t\t\t\t\t\t\t\tPayMethodFeeADDVAT, ShippingFeeADDVAT, CUSName, CUSCompany, CUSAddress,\r\n\t\t\t\t\t\t\t\tCUSZipCode, CUSCity, CUSCountryID, CUSPhone, CUSFax, CUSEmail, CUSVATRegnum,\r\n\t\t\t\t\t\t\t\tCUSReservedField1, CUSReservedField2, CUSReservedField3, CUSReservedField4,\r\n\t\t\t\t\t\t\t\tCUSReservedField5, CUSB2BGroupNumber, CUSB2BPassword, CUSB2BUserName, CUSEAN,\r\n\t\t\t\t\t\t\t\tDTOCompany, DTOName, DTOAddress, DTOZipCode, DTOCity, DTOCountryID, DTOPhone,\r\n\t\t\t\t\t\t\t\tDTOFax, DTOEmail, BonusPercent, BonusFactor, BonusDiscount, BonusAddedToCustomer, CUSAddress2, DTOAddress2,\r\n\t\t\t\t\t\t\t\tCUSNumber, OrderStateID, InvoiceNumber, InvoiceDate, InvoiceState, InvoicePaid, InvoiceDueDate, CreditNoteNumber,\r\n                                GiftCertificateRedeemAmount, GiftCertificateCardNumber, CUSState";
+									cmdOrderHead.CommandText = string.Format(orderHeadInsert
 																			, delimiterIdentifierStart
 																			, tablePrefix
 																			, delimiterIdentifierEnd
-																			, orderheadnsql
+																			, orderHeadColumns
 																			, orderhead_sql_statement
 												);
 									bool orderFailed = true;
@@ -3526,16 +3526,15 @@ namespace BrataNo
 				ValString(dr["GiftCertificateCardNumber"].ToString()),
 				ValString(dr["CUSState"].ToString()),
 				sqlServerUnicodePrefix);
-			const string orderheadnsqlsql = @"INSERT INTO {0}{1}OBRODEXOrderHead{2} ({3}) VALUES ({4})";
-			const string orderheadnsql = "OrderID, ReferenceNumber, OrderDate, PayMethod, PayMethodFee, ShippingMethod,\r\n\t\t\t\t\t\t\t\tShippingFee, TotalWeight, TotalPrice, CurrencyID, CustomerComments,\r\n\t\t\t\t\t\t\t\tTransactionNumber, IpAddress, SalesDiscount, LanguageID, VAT,\r\n\t\t\t\t\t\t\t\tPayMethodFeeADDVAT, ShippingFeeADDVAT, CUSName, CUSCompany, CUSAddress,\r\n\t\t\t\t\t\t\t\tCUSZipCode, CUSCity, CUSCountryID, CUSPhone, CUSFax, CUSEmail, CUSVATRegnum,\r\n\t\t\t\t\t\t\t\tCUSReservedField1, CUSReservedField2, CUSReservedField3, CUSReservedField4,\r\n\t\t\t\t\t\t\t\tCUSReservedField5, CUSB2BGroupNumber, CUSB2BPassword, CUSB2BUserName, CUSEAN,\r\n\t\t\t\t\t\t\t\tDTOCompany, DTOName, DTOAddress, DTOZipCode, DTOCity, DTOCountryID, DTOPhone,\r\n\t\t\t\t\t\t\t\tDTOFax, DTOEmail, BonusPercent, BonusFactor, BonusDiscount, BonusAddedToCustomer, CUSAddress2, DTOAddress2,\r\n\t\t\t\t\t\t\t\tCUSNumber, OrderStateID, InvoiceNumber, InvoiceDate, InvoiceState, InvoicePaid, InvoiceDueDate, CreditNoteNumber,\r\n                                GiftCertificateRedeemAmount, GiftCertificateCardNumber, CUSState";
-			string sqlOrderHead = string.Format(orderheadnsqlsql
+			const string orderHeadInsert = @"INSERT INTO {0}{1}OBRODEXOrderHead{2} ({3}) VALUES ({4})";
+			const string orderHeadColumns = "OrderID, ReferenceNumber, OrderDate, PayMethod, PayMethodFee, ShippingMethod,\r\n\t\t\t\t\t\t\t\tShippingFee, TotalWeight, TotalPrice, CurrencyID, CustomerComments,\r\n\t\t\t\t\t\t\t\tTransactionNumber, IpAddress, SalesDiscount, LanguageID, VAT,\r\n\t\t\t\t\t\t\t\tPayMethodFeeADDVAT, ShippingFeeADDVAT, CUSName, CUSCompany, CUSAddress,\r\n\t\t\t\t\t\t\t\tCUSZipCode, CUSCity, CUSCountryID, CUSPhone, CUSFax, CUSEmail, CUSVATRegnum,\r\n\t\t\t\t\t\t\t\tCUSReservedField1, CUSReservedField2, CUSReservedField3, CUSReservedField4,\r\n\t\t\t\t\t\t\t\tCUSReservedField5, CUSB2BGroupNumber, CUSB2BPassword, CUSB2BUserName, CUSEAN,\r\n\t\t\t\t\t\t\t\tDTOCompany, DTOName, DTOAddress, DTOZipCode, DTOCity, DTOCountryID, DTOPhone,\r\n\t\t\t\t\t\t\t\tDTOFax, DTOEmail, BonusPercent, BonusFactor, BonusDiscount, BonusAddedToCustomer, CUSAddress2, DTOAddress2,\r\n\t\t\t\t\t\t\t\tCUSNumber, OrderStateID, InvoiceNumber, InvoiceDate, InvoiceState, InvoicePaid, InvoiceDueDate, CreditNoteNumber,\r\n                                GiftCertificateRedeemAmount, GiftCertificateCardNumber, CUSState";
+			return string.Format(orderHeadInsert
 				, delimiterIdentifierStart
 				, tablePrefix
 				, delimiterIdentifierEnd
-				, orderheadnsql
+				, orderHeadColumns
 				, orderhead_sql_statement
 				);
-			return sqlOrderHead;
 		}
 
 		/// <summary>
@@ -3547,7 +3546,7 @@ namespace BrataNo
 		{
 			string tmpSql = @"INSERT INTO {0}{1}OBRODEXOrderLine{2} (OrderID, ProductNumber, ProductName, Variant, Amount, UnitPrice, TotalPrice, VAT, XMLParams) 
 					VALUES ({3}, {12}'{4}', {12}'{5}', {12}'{6}', {7}, {8}, {9}, {12}'{10}', {12}'{11}')";
-			string sql = string.Format(tmpSql,
+			return string.Format(tmpSql,
 				delimiterIdentifierStart,
 				tablePrefix,
 				delimiterIdentifierEnd,
@@ -3562,7 +3561,6 @@ namespace BrataNo
 				ValString(cr["XMLParams"].ToString()),
 				sqlServerUnicodePrefix
 				);
-			return sql;
 		}
 
 		/// <summary>

@@ -109,8 +109,7 @@ namespace BrataNo
                 if (svcHandle != IntPtr.Zero)
                 {
                     // A non-zero result means the service was marked for deletion.
-                    int i = DeleteService(svcHandle);
-                    if (i != 0)
+                    if (DeleteService(svcHandle) != 0)
                     {
                         CloseServiceHandle(scmHandle);
                         CloseServiceHandle(svcHandle);
@@ -141,8 +140,7 @@ namespace BrataNo
             // Attributes are a list of key=value pairs, each ended by a null character; the driver
             // name is null-terminated as well.
             string attributes = "DSN=" + DSName + "\0Uid=\0pwd=\0DBQ=" + DBPath + "\0"; //Attributes
-            var createDSN = SQLConfigDataSource(IntPtr.Zero, ODBC_ADD_SYS_DSN, driver, attributes);
-            return createDSN;
+            return SQLConfigDataSource(IntPtr.Zero, ODBC_ADD_SYS_DSN, driver, attributes);
         }
         /// <summary>
         /// Edits system-dsn
@@ -155,8 +153,7 @@ namespace BrataNo
             const int ODBC_CONFIG_SYS_DSN = 5;    //Modify System DSN
             const string driver = "Microsoft Access Driver (*.MDB)\0"; //Driver
             string attributes = "DSN=" + DSName + "\0Uid=\0pwd=\0DBQ=" + DBPath + "\0"; //Attributes
-            var configDSN = SQLConfigDataSource(IntPtr.Zero, ODBC_CONFIG_SYS_DSN, driver, attributes);
-            return configDSN;
+            return SQLConfigDataSource(IntPtr.Zero, ODBC_CONFIG_SYS_DSN, driver, attributes);
         }
         /// <summary>
         /// Deletes system-dsn
@@ -170,8 +167,7 @@ namespace BrataNo
             // Only the DSN key identifies the data source to remove; the other keys are left
             // empty.
             string attributes = "DSN=" + DSName + "\0Uid=\0pwd=\0DBQ=\0"; //Attributes
-            var removeDSN = SQLConfigDataSource(IntPtr.Zero, ODBC_REMOVE_SYS_DSN, driver, attributes);
-            return removeDSN;
+            return SQLConfigDataSource(IntPtr.Zero, ODBC_REMOVE_SYS_DSN, driver, attributes);
         }
 
         /// <summary>
