@@ -85,9 +85,6 @@ namespace TelraLia.Config
                 {
                     value = 5000;
                 }
-                // The value is written with the invariant culture, while the read parses with the
-                // current culture, so a decimal such as 2.5 may read back differently on a culture
-                // that uses a comma separator.
                 ObrodexConfigHelper.SetDecimalValue(settings, "maxItemsPerJob", value);
             }
         }
